@@ -30,7 +30,7 @@ public class CartService : ICartService
     /// Counts basket lines, not pieces: two of one shirt in one size is 1, and lines whose cloth is
     /// gone are not counted.
     /// </summary>
-    public int Count => GetCart().Count;
+    public int Count => GetCart().Lines.Count;
 
     public CartViewModel GetCart()
     {

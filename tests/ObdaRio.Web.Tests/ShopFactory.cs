@@ -63,4 +63,21 @@ public class ShopFactory : WebApplicationFactory<Program>
         var html = await client.GetStringAsync(page);
         return Regex.Match(html, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
     }
+
+    /// <summary>Puts a cloth in the cart from its product page, as the page's form does.</summary>
+    public static async Task AddToCart(HttpClient client, string slug, string size, int quantity)
+    {
+        var page = await client.GetStringAsync("/Shop/Details/" + slug);
+        var id = Regex.Match(page, "name=\"productId\" value=\"(\\d+)\"").Groups[1].Value;
+        await Post(client, "/Shop/Details/" + slug, "/Cart/Add", ("productId", id), ("size", size), ("quantity", quantity.ToString()));
+    }
+
+    /// <summary>Orders one linen kurta for the mobile and returns the order number.</summary>
+    public static async Task<string> PlaceOrder(HttpClient client, string phone)
+    {
+        await AddToCart(client, "linen-kurta", "M", 1);
+        var response = await Post(client, "/Checkout", "/Checkout",
+            ("Form.Name", "Asha"), ("Form.Phone", phone), ("Form.Address", "12 Ganga Lane"));
+        return Regex.Match(await response.Content.ReadAsStringAsync(), @"IXBETEC-\d{6}-\d{4}").Value;
+    }
 }
