@@ -26,7 +26,7 @@ public class CartTests : IClassFixture<ShopFactory>
         Assert.Contains("class=\"discount\">− ₹675<", page);
         Assert.Contains("class=\"total\">₹3,821<", page);
 
-        var id = Regex.Match(page, "name=\"productId\" value=\"(\\d+)\"").Groups[1].Value;
+        var id = ShopFactory.ProductId(page);
         page = await ShopFactory.Text(await ShopFactory.Post(client, "/Cart", "/Cart/Update", ("productId", id), ("size", "L"), ("quantity", "0")));
         Assert.Equal("2", Header(page));
         Assert.Contains("class=\"total\">₹2,972<", page);

@@ -83,7 +83,7 @@ public class DeskTests
         var photo = Regex.Match(page, "<img class=\"photo\" src=\"(/uploads/clothes/[^\"]+\\.png)\"").Groups[1].Value;
         Assert.Equal([0x89, 0x50, 0x4E, 0x47, 1, 2, 3], await client.GetByteArrayAsync(photo));
 
-        var id = Regex.Match(await client.GetStringAsync("/Shop/Details/mul-dupatta"), "name=\"productId\" value=\"(\\d+)\"").Groups[1].Value;
+        var id = ShopFactory.ProductId(await client.GetStringAsync("/Shop/Details/mul-dupatta"));
         page = await ShopFactory.Text(await ShopFactory.Post(client, "/Desk/Clothes", "/Desk/SaveCloth", ("id", id), ("price", "0")));
         Assert.Contains("दाम 1 से 1,00,000 के बीच लिखें।", page);
         await ShopFactory.Post(client, "/Desk/Clothes", "/Desk/SaveCloth", ("id", id), ("price", "600"));

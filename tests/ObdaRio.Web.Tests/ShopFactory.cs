@@ -64,12 +64,15 @@ public class ShopFactory : WebApplicationFactory<Program>
         return Regex.Match(html, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
     }
 
+    /// <summary>The id of the first cloth whose form is on the page.</summary>
+    public static string ProductId(string page)
+        => Regex.Match(page, "name=\"productId\" value=\"(\\d+)\"").Groups[1].Value;
+
     /// <summary>Puts a cloth in the cart from its product page, as the page's form does.</summary>
     public static async Task AddToCart(HttpClient client, string slug, string size, int quantity)
     {
         var page = await client.GetStringAsync("/Shop/Details/" + slug);
-        var id = Regex.Match(page, "name=\"productId\" value=\"(\\d+)\"").Groups[1].Value;
-        await Post(client, "/Shop/Details/" + slug, "/Cart/Add", ("productId", id), ("size", size), ("quantity", quantity.ToString()));
+        await Post(client, "/Shop/Details/" + slug, "/Cart/Add", ("productId", ProductId(page)), ("size", size), ("quantity", quantity.ToString()));
     }
 
     /// <summary>Orders one linen kurta for the mobile and returns the order number.</summary>
