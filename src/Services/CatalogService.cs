@@ -36,12 +36,12 @@ public class CatalogService : ICatalogService
     public IReadOnlyList<Product> Products =>
         _db.Products.AsNoTracking().OrderBy(product => product.Id).ToList();
 
-    public Category? FindCategory(string slug) =>
+    public Category? FindCategory(string? slug) =>
         string.IsNullOrWhiteSpace(slug)
             ? null
             : _db.Categories.AsNoTracking().FirstOrDefault(category => category.Slug == slug);
 
-    public Brand? FindBrand(string slug) =>
+    public Brand? FindBrand(string? slug) =>
         string.IsNullOrWhiteSpace(slug)
             ? null
             : _db.Brands.AsNoTracking().FirstOrDefault(brand => brand.Slug == slug);
@@ -64,7 +64,7 @@ public class CatalogService : ICatalogService
         _db.Brands.Where(brand => brand.Id == id).Select(brand => brand.Name).First();
 
     // Empty and missing filters mean "do not filter" — the same URL works with every box together.
-    public IReadOnlyList<Product> Search(string categorySlug, string brandSlug, string audience, string query)
+    public IReadOnlyList<Product> Search(string? categorySlug, string? brandSlug, string? audience, string? query)
     {
         // The whole product list is read into memory and filtered there, not in the database.
         IEnumerable<Product> results = Products;

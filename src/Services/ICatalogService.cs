@@ -14,9 +14,9 @@ public interface ICatalogService
     /// Categories, brands and products are looked up by slug from URLs; products also by numeric id
     /// from the desk.
     /// </summary>
-    Category? FindCategory(string slug);
+    Category? FindCategory(string? slug);
 
-    Brand? FindBrand(string slug);
+    Brand? FindBrand(string? slug);
 
     Product? FindProduct(string slug);
 
@@ -32,10 +32,10 @@ public interface ICatalogService
     IReadOnlyList<Product> Search(string? categorySlug, string? brandSlug, string? audience, string? query);
 
     /// <summary>Saves a new price and, if one is given, a photo. Returns false with a reason on failure.</summary>
-    bool UpdateCloth(int id, decimal price, Stream? photo, string? fileName, long photoLength, out string error);
+    bool UpdateCloth(int id, decimal price, Stream? photo, string? fileName, long photoLength, out string? error);
 
     /// <summary>Adds a cloth the shopkeeper listed. Returns it, or null with a reason.</summary>
-    Product? AddCloth(ClothDraft draft, Stream? photo, string? fileName, long photoLength, out string error);
+    Product? AddCloth(ClothDraft draft, Stream? photo, string? fileName, long photoLength, out string? error);
 
     /// <summary>Takes a cloth off the shop.</summary>
     bool RemoveCloth(int id);
