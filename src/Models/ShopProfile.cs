@@ -67,7 +67,7 @@ public class Product
     public string Audience { get; set; } = "";
 
     /// <summary>The shop's selling price: the displayed price less 15 %, rounded to whole rupees.</summary>
-    public decimal SalePrice => decimal.Round(Price * 0.85m, 0, MidpointRounding.AwayFromZero);
+    public decimal SalePrice => decimal.Round(Price * (1 - StoreInfo.DiscountRate), 0, MidpointRounding.AwayFromZero);
 
     /// <summary>What the customer saves by buying at the shop's price.</summary>
     public decimal Savings => Price - SalePrice;
